@@ -33,7 +33,7 @@ namespace ResetPro
 
 		#endregion
 		#region License Information
-		private const string licFile = "Windows\\sit.lic";
+		private static readonly string licFile = Path.Combine("Windows", "sit.lic");
 		#endregion
 		#region Private members	
 		private System.Windows.Forms.Button buttonReset;
@@ -398,7 +398,7 @@ namespace ResetPro
 			// Clear license data
 			licData.Clear();
             
-			string exeFilePath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
+			string exeFilePath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 			 
 			// 'sit.lic' trial license file name
 			if( File.Exists( Path.Combine(exeFilePath, "sit.lic")) )
@@ -435,6 +435,7 @@ namespace ResetPro
 						else
 						{    
 							MessageBox.Show("Incorrect licence file!", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
+							shouldClose = true;
 							Application.Exit();
 						}                        
 					}
@@ -459,6 +460,7 @@ namespace ResetPro
 			{
 				// license information missing
 				MessageBox.Show("Missing Licence information!", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
+				shouldClose = true;
 				Application.Exit();
 			}
 
