@@ -732,7 +732,7 @@ namespace ResetPro
 			if( m_dtReset > DateTime.Now  )
 			{
 				ts = m_dtReset.Subtract(DateTime.Now);
-				textBoxElapsed.Text = ts.ToString().Replace(".", " days ");
+				textBoxElapsed.Text = TimeSpan.FromSeconds((int)ts.TotalSeconds).ToString().Replace(".", " days ");
 				return;
 			}
 
