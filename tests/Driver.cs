@@ -16,7 +16,6 @@ namespace ResetPro.Tests
 		[STAThread]
 		public static void Main(string[] args)
 		{
-			Application.ThreadException += delegate(object sender, System.Threading.ThreadExceptionEventArgs e) { Console.WriteLine(e.Exception); Environment.Exit(1); };
 			Next(new Queue<string>(args));
 			typeof(MainForm).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
 			Console.WriteLine("ended");
@@ -43,7 +42,7 @@ namespace ResetPro.Tests
 
 			if( verb == "click" )
 			{
-				Control c = Find(top, arg);
+				Control c = Find(top, arg) ?? Find(main, arg);
 				if( c is LinkLabel )
 					Call(c, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(((LinkLabel)c).Links[0]));
 				else

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Xunit;
 
@@ -81,22 +82,11 @@ namespace ResetPro.Tests
 		[Fact]
 		public void TenRestartsUseUpTheTrial()
 		{
-			string[] steps = new string[25];
-			for(int i = 0; i < 20; i += 2)
-			{
-				steps[i] = "click:buttonReset";
-				steps[i + 1] = "click:Show Reset Pro";
-			}
-			steps[20] = "tool:toolBarButtonAbout";
-			steps[21] = "click:buttonOK";
-			steps[22] = "print:buttonReset";
-			steps[23] = "close:";
-			steps[24] = "click:Exit Reset Pro";
-
-			string output = Run(steps);
+			string suspends = string.Concat(Enumerable.Repeat("click:buttonReset|click:Show Reset Pro|", 10));
+			string output = Run((suspends + "tool:toolBarButtonAbout|click:buttonOK|print:labelTrial|print:buttonReset|close:|click:Exit Reset Pro").Split('|'));
 
 			Assert.Equal("10", Licence());
-			Assert.Contains("buttonReset: Text=Execute Enabled=False", output);
+			Assert.Contains("labelTrial: Text=Trial version. Restarts left: 0 Enabled=True Visible=True\nbuttonReset: Text=Execute Enabled=False", output);
 			Assert.EndsWith("ended\n", output);
 		}
 
@@ -145,6 +135,74 @@ namespace ResetPro.Tests
 			string output = Run("tool:toolBarButtonExit", "message:", "click:No", "print:MainForm", "tool:toolBarButtonExit", "click:Yes");
 
 			Assert.EndsWith("message: Exit? Are you sure?\nMainForm: Text=Reset Pro 1.4 Enabled=True Visible=True\nended\n", output);
+		}
+
+		[Fact]
+		public void DelayedActionRunsAfterTheCountdown()
+		{
+			string output = Run("tool:toolBarButtonDelay", "set:numericUpDownDelay=2", "click:OK", "print:labelSec", "print:toolBarButtonPickTme", "click:buttonReset", "print:buttonCancel", "wait:", "wait:", "wait:", "click:Exit Reset Pro");
+
+			Assert.Contains("labelSec: Text=seconds", output);
+			Assert.Contains("toolBarButtonPickTme: Text= Enabled=False", output);
+			Assert.Contains("buttonCancel: Text=Cancel Enabled=True Visible=True\ncoredll: GwesPowerOffSystem\n", output);
+			Assert.Equal("1", Licence());
+		}
+
+		[Fact]
+		public void CancelStopsTheDelayAndNoDelayEnablesDateTime()
+		{
+			string output = Run("tool:toolBarButtonDelay", "set:numericUpDownDelay=1", "click:OK", "print:labelSec", "tool:toolBarButtonDelay", "set:numericUpDownDelay=5", "click:OK",
+				"click:buttonReset", "click:buttonCancel", "wait:", "print:buttonReset", "print:progressBarDelay", "tool:toolBarButtonDelay", "click:OK", "print:toolBarButtonPickTme", "tool:toolBarButtonExit", "click:Yes");
+
+			Assert.Contains("labelSec: Text=second Enabled", output);
+			Assert.Contains("buttonReset: Text=Execute Enabled=True Visible=True\nprogressBarDelay: Text= Enabled=True Visible=True Value=0\n", output);
+			Assert.Contains("toolBarButtonPickTme: Text= Enabled=True", output);
+			Assert.DoesNotContain("coredll", output);
+			Assert.Equal("0", Licence());
+		}
+
+		[Fact]
+		public void ActionRunsAtTheDateAndTime()
+		{
+			string output = Run("tool:toolBarButtonPickTme", "set:dateTimePickerTime=6", "click:OK", "print:notificationDT", "print:toolBarButtonDelay", "click:buttonReset", "wait:", "wait:", "wait:", "print:textBoxElapsed",
+				"wait:", "wait:", "wait:", "wait:", "wait:", "wait:", "wait:", "wait:", "wait:", "wait:", "wait:", "wait:", "click:Exit Reset Pro");
+
+			Assert.Contains("notificationDT: Visible=True\ntoolBarButtonDelay: Text= Enabled=False", output);
+			Assert.Matches("textBoxElapsed: Text=00:00:0\\d Enabled.*\ncoredll: GwesPowerOffSystem\n", output);
+			Assert.EndsWith("ended\n", output);
+		}
+
+		[Fact]
+		public void CancelStopsTheCountdownAndClearEnablesDelay()
+		{
+			string output = Run("tool:toolBarButtonPickTme", "set:dateTimePickerDate=86430", "set:dateTimePickerTime=86430", "click:OK", "click:buttonReset", "wait:", "wait:", "wait:", "wait:", "print:textBoxElapsed",
+				"click:buttonCancel", "wait:", "wait:", "wait:", "print:textBoxElapsed", "print:buttonReset", "tool:toolBarButtonPickTme", "click:Clear", "print:textBoxResetDT", "print:toolBarButtonDelay", "tool:toolBarButtonExit", "click:Yes");
+
+			Assert.Matches("textBoxElapsed: Text=1 days 00:00:2\\d Enabled", output);
+			Assert.Contains("textBoxElapsed: Text= Enabled=True Visible=True\nbuttonReset: Text=Execute Enabled=True Visible=True\ntextBoxResetDT: Text= Enabled=True Visible=True\ntoolBarButtonDelay: Text= Enabled=True", output);
+			Assert.DoesNotContain("coredll", output);
+		}
+
+		[Fact]
+		public void AboutRefusesWrongAndEmptyCodes()
+		{
+			string output = Run("tool:toolBarButtonAbout", "print:labelLicence", "set:textBoxCode=ABCD-1234", "click:Register", "message:", "click:OK", "set:textBoxCode=", "click:Register", "message:", "click:OK",
+				"click:OK", "print:labelTrial", "tool:toolBarButtonExit", "click:Yes");
+
+			Assert.Contains("labelLicence: Text=Trial version. Restarts left: 10", output);
+			Assert.Equal(2, output.Split(new string[] { "message: The registration code was refused!" }, StringSplitOptions.None).Length - 1);
+			Assert.Contains("labelTrial: Text=Trial version. Restarts left: 10 Enabled=True Visible=True", output);
+			Assert.Equal("MA==\n", File.ReadAllText(Path.Combine(device, "Windows", "sit.lic")));
+		}
+
+		[Fact]
+		public void HelpOpensThePageInTheBrowser()
+		{
+			string output = Run("tool:toolBarButtonHelp", "wait:", "print:MainForm", "tool:toolBarButtonExit", "click:Yes");
+
+			Assert.Contains("iexplore: file://Program FilesResetProResetPro.htm\n", output);
+			Assert.Contains("MainForm: Text=Reset Pro 1.4 Enabled=True Visible=True", output);
+			Assert.True(File.Exists(Path.Combine(program, "ResetPro.htm")));
 		}
 	}
 }
