@@ -55,6 +55,7 @@ namespace Microsoft.WindowsCE.Forms
 				window.Text = Caption;
 				window.FormBorderStyle = FormBorderStyle.FixedToolWindow;
 				window.AutoSize = true;
+				window.AutoSizeMode = AutoSizeMode.GrowAndShrink;
 				FlowLayoutPanel panel = new FlowLayoutPanel();
 				panel.FlowDirection = FlowDirection.TopDown;
 				panel.AutoSize = true;
