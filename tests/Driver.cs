@@ -8,8 +8,9 @@ namespace ResetPro.Tests
 {
 	/// <summary>
 	/// Starts ResetPro through its own Main and plays the steps given on the command line, one each 300 ms,
-	/// on the topmost window, as a user would: click:NAME-OR-TEXT, set:NAME=VALUE, tool:FIELD, pick:ACTION,
-	/// close:, message: and print:NAME (Text, Enabled, Visible, Value). The tests run it in a device folder.
+	/// on the topmost window, as a user would: click:NAME-OR-TEXT, set:NAME=VALUE (a date picker: seconds from now),
+	/// tool:FIELD, pick:ACTION, close:, message:, wait: and print:NAME (Text, Enabled, Visible, Value).
+	/// The tests run it in a device folder.
 	/// </summary>
 	public static class Driver
 	{
@@ -82,10 +83,9 @@ namespace ResetPro.Tests
 		{
 			foreach(Control c in parent.Controls)
 			{
-				if( c.Name == key || c.Text == key )
-					return c;
-				if( Find(c, key) != null )
-					return Find(c, key);
+				Control found = ( c.Name == key || c.Text == key ) ? c : Find(c, key);
+				if( found != null )
+					return found;
 			}
 			return null;
 		}
