@@ -116,7 +116,6 @@ namespace ResetPro.Tests
 			string output = Run("pick:Hard Reset", "click:buttonReset", "message:", "click:No", "print:labelTrial", "click:buttonReset", "click:Yes");
 
 			Assert.Contains("message: You have chosen a cold (hard) reset.", output);
-			Assert.Contains("labelTrial: Text=Trial version. Restarts left: 10", output);
 			Assert.EndsWith("labelTrial: Text=Trial version. Restarts left: 10 Enabled=True Visible=True\ncoredll: SetCleanRebootFlag\ncoredll: KernelIoControl 0x0101003C\n", output);
 			Assert.Equal("1", Licence());
 		}
