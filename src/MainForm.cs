@@ -761,6 +761,7 @@ namespace ResetPro
 					break;
 
 				case "Hard Reset":
+					timerReset.Enabled = false;
 					if(MessageBox.Show("You have chosen a cold (hard) reset. It will erase all data on your handheld " +
 						" device. Be sure that you have up to date backup. " + 
 						"Do you really want to perform a cold (hard reset)?", 
@@ -769,6 +770,9 @@ namespace ResetPro
 						MessageBoxIcon.Question, 
 						MessageBoxDefaultButton.Button1) == DialogResult.No)
 					{
+						buttonCancel.Visible = false;
+						buttonReset.Visible = true;
+						textBoxElapsed.Text = string.Empty;
 						return;
 					}
                 

@@ -183,6 +183,17 @@ namespace ResetPro.Tests
 		}
 
 		[Fact]
+		public void HardResetAtTheTimeAnsweredNoStopsTheTimer()
+		{
+			string output = Run("pick:Hard Reset", "tool:toolBarButtonPickTme", "set:dateTimePickerTime=1", "click:OK", "click:buttonReset", "wait:", "wait:", "wait:", "wait:", "wait:", "wait:",
+				"message:", "click:No", "wait:", "wait:", "wait:", "wait:", "wait:", "message:", "print:buttonReset", "tool:toolBarButtonExit", "click:Yes");
+
+			Assert.Contains("message: You have chosen a cold (hard) reset.", output);
+			Assert.Contains("message: \nbuttonReset: Text=Execute Enabled=True Visible=True\nended\n", output);
+			Assert.DoesNotContain("coredll", output);
+		}
+
+		[Fact]
 		public void AboutRefusesWrongAndEmptyCodes()
 		{
 			string output = Run("tool:toolBarButtonAbout", "print:labelLicence", "set:textBoxCode=ABCD-1234", "click:Register", "message:", "click:OK", "set:textBoxCode=", "click:Register", "message:", "click:OK",
