@@ -98,6 +98,11 @@ namespace ResetPro
 		/// </summary>
 		protected override void Dispose( bool disposing )
 		{
+			if( disposing )
+			{
+				notification.Dispose();
+				notificationDT.Dispose();
+			}
 			base.Dispose( disposing );
 		}
 		#endregion
