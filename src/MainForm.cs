@@ -54,7 +54,7 @@ namespace ResetPro
 		private Microsoft.WindowsCE.Forms.Notification notification;
 		private System.Windows.Forms.ToolBar toolBarMain;
 		private System.Windows.Forms.ToolBarButton toolBarButtonDelay;
-		private System.Windows.Forms.ToolBarButton toolBarButtonPickTme;
+		private System.Windows.Forms.ToolBarButton toolBarButtonPickTime;
 		private System.Windows.Forms.ImageList imageList;
 		private System.Windows.Forms.ToolBarButton toolBarButtonAbout;
 		private System.Windows.Forms.ToolBarButton toolBarButton1;
@@ -132,7 +132,7 @@ namespace ResetPro
 			this.notification = new Microsoft.WindowsCE.Forms.Notification();
 			this.toolBarMain = new System.Windows.Forms.ToolBar();
 			this.toolBarButtonDelay = new System.Windows.Forms.ToolBarButton();
-			this.toolBarButtonPickTme = new System.Windows.Forms.ToolBarButton();
+			this.toolBarButtonPickTime = new System.Windows.Forms.ToolBarButton();
 			this.toolBarButtonAbout = new System.Windows.Forms.ToolBarButton();
 			this.toolBarButton1 = new System.Windows.Forms.ToolBarButton();
 			this.toolBarButtonExit = new System.Windows.Forms.ToolBarButton();
@@ -289,7 +289,7 @@ namespace ResetPro
 			// toolBarMain
 			// 
 			this.toolBarMain.Buttons.Add(this.toolBarButtonDelay);
-			this.toolBarMain.Buttons.Add(this.toolBarButtonPickTme);
+			this.toolBarMain.Buttons.Add(this.toolBarButtonPickTime);
 			this.toolBarMain.Buttons.Add(this.toolBarButtonAbout);
 			this.toolBarMain.Buttons.Add(this.toolBarButtonHelp);
 			this.toolBarMain.Buttons.Add(this.toolBarButton1);
@@ -303,10 +303,10 @@ namespace ResetPro
 			this.toolBarButtonDelay.ImageIndex = 0;
 			this.toolBarButtonDelay.ToolTipText = "Delayed Reset";
 			// 
-			// toolBarButtonPickTme
+			// toolBarButtonPickTime
 			// 
-			this.toolBarButtonPickTme.ImageIndex = 1;
-			this.toolBarButtonPickTme.ToolTipText = "Date/Time Reset";
+			this.toolBarButtonPickTime.ImageIndex = 1;
+			this.toolBarButtonPickTime.ToolTipText = "Date/Time Reset";
 			// 
 			// toolBarButtonAbout
 			// 
@@ -661,14 +661,14 @@ namespace ResetPro
 				textBoxDelay.Text = m_delay.ToString();
 				
 				// Restore datetime picker
-				toolBarButtonPickTme.Enabled = ( m_delay == 0 );
+				toolBarButtonPickTime.Enabled = ( m_delay == 0 );
 				if( m_delay > 0 )
 				{
 					textBoxResetDT.Text = string.Empty;
 					textBoxElapsed.Text = string.Empty;
 				}
 			}
-			else if( e.Button == toolBarButtonPickTme )
+			else if( e.Button == toolBarButtonPickTime )
 			{
 				DateTimeForm dlg = new DateTimeForm();
 				dlg.ResetDT = m_dtReset;

@@ -139,10 +139,10 @@ namespace ResetPro.Tests
 		[Fact]
 		public void DelayedActionRunsAfterTheCountdown()
 		{
-			string output = Run("tool:toolBarButtonDelay", "set:numericUpDownDelay=2", "click:OK", "print:labelSec", "print:toolBarButtonPickTme", "click:buttonReset", "print:buttonCancel", "wait:", "wait:", "wait:", "click:Exit Reset Pro");
+			string output = Run("tool:toolBarButtonDelay", "set:numericUpDownDelay=2", "click:OK", "print:labelSec", "print:toolBarButtonPickTime", "click:buttonReset", "print:buttonCancel", "wait:", "wait:", "wait:", "click:Exit Reset Pro");
 
 			Assert.Contains("labelSec: Text=seconds", output);
-			Assert.Contains("toolBarButtonPickTme: Text= Enabled=False", output);
+			Assert.Contains("toolBarButtonPickTime: Text= Enabled=False", output);
 			Assert.Contains("buttonCancel: Text=Cancel Enabled=True Visible=True\ncoredll: GwesPowerOffSystem\n", output);
 			Assert.Equal("1", Licence());
 		}
@@ -151,11 +151,11 @@ namespace ResetPro.Tests
 		public void CancelStopsTheDelayAndNoDelayEnablesDateTime()
 		{
 			string output = Run("tool:toolBarButtonDelay", "set:numericUpDownDelay=1", "click:OK", "print:labelSec", "tool:toolBarButtonDelay", "set:numericUpDownDelay=5", "click:OK",
-				"click:buttonReset", "click:buttonCancel", "wait:", "print:buttonReset", "print:progressBarDelay", "tool:toolBarButtonDelay", "click:OK", "print:toolBarButtonPickTme", "tool:toolBarButtonExit", "click:Yes");
+				"click:buttonReset", "click:buttonCancel", "wait:", "print:buttonReset", "print:progressBarDelay", "tool:toolBarButtonDelay", "click:OK", "print:toolBarButtonPickTime", "tool:toolBarButtonExit", "click:Yes");
 
 			Assert.Contains("labelSec: Text=second Enabled", output);
 			Assert.Contains("buttonReset: Text=Execute Enabled=True Visible=True\nprogressBarDelay: Text= Enabled=True Visible=True Value=0\n", output);
-			Assert.Contains("toolBarButtonPickTme: Text= Enabled=True", output);
+			Assert.Contains("toolBarButtonPickTime: Text= Enabled=True", output);
 			Assert.DoesNotContain("coredll", output);
 			Assert.Equal("0", Licence());
 		}
@@ -163,7 +163,7 @@ namespace ResetPro.Tests
 		[Fact]
 		public void ActionRunsAtTheDateAndTime()
 		{
-			string output = Run("tool:toolBarButtonPickTme", "set:dateTimePickerTime=6", "click:OK", "print:notificationDT", "print:toolBarButtonDelay", "click:buttonReset", "wait:", "wait:", "wait:", "print:textBoxElapsed",
+			string output = Run("tool:toolBarButtonPickTime", "set:dateTimePickerTime=6", "click:OK", "print:notificationDT", "print:toolBarButtonDelay", "click:buttonReset", "wait:", "wait:", "wait:", "print:textBoxElapsed",
 				"wait:", "wait:", "wait:", "wait:", "wait:", "wait:", "wait:", "wait:", "wait:", "wait:", "wait:", "wait:", "click:Exit Reset Pro");
 
 			Assert.Contains("notificationDT: Visible=True\ntoolBarButtonDelay: Text= Enabled=False", output);
@@ -174,8 +174,8 @@ namespace ResetPro.Tests
 		[Fact]
 		public void CancelStopsTheCountdownAndClearEnablesDelay()
 		{
-			string output = Run("tool:toolBarButtonPickTme", "set:dateTimePickerDate=86430", "set:dateTimePickerTime=86430", "click:OK", "click:buttonReset", "wait:", "wait:", "wait:", "wait:", "print:textBoxElapsed",
-				"click:buttonCancel", "wait:", "wait:", "wait:", "print:textBoxElapsed", "print:buttonReset", "tool:toolBarButtonPickTme", "click:Clear", "print:textBoxResetDT", "print:toolBarButtonDelay", "tool:toolBarButtonExit", "click:Yes");
+			string output = Run("tool:toolBarButtonPickTime", "set:dateTimePickerDate=86430", "set:dateTimePickerTime=86430", "click:OK", "click:buttonReset", "wait:", "wait:", "wait:", "wait:", "print:textBoxElapsed",
+				"click:buttonCancel", "wait:", "wait:", "wait:", "print:textBoxElapsed", "print:buttonReset", "tool:toolBarButtonPickTime", "click:Clear", "print:textBoxResetDT", "print:toolBarButtonDelay", "tool:toolBarButtonExit", "click:Yes");
 
 			Assert.Matches("textBoxElapsed: Text=1 days 00:00:2\\d Enabled", output);
 			Assert.Contains("textBoxElapsed: Text= Enabled=True Visible=True\nbuttonReset: Text=Execute Enabled=True Visible=True\ntextBoxResetDT: Text= Enabled=True Visible=True\ntoolBarButtonDelay: Text= Enabled=True", output);
@@ -185,7 +185,7 @@ namespace ResetPro.Tests
 		[Fact]
 		public void HardResetAtTheTimeAnsweredNoStopsTheTimer()
 		{
-			string output = Run("pick:Hard Reset", "tool:toolBarButtonPickTme", "set:dateTimePickerTime=1", "click:OK", "click:buttonReset", "wait:", "wait:", "wait:", "wait:", "wait:", "wait:",
+			string output = Run("pick:Hard Reset", "tool:toolBarButtonPickTime", "set:dateTimePickerTime=1", "click:OK", "click:buttonReset", "wait:", "wait:", "wait:", "wait:", "wait:", "wait:",
 				"message:", "click:No", "wait:", "wait:", "wait:", "wait:", "wait:", "message:", "print:buttonReset", "tool:toolBarButtonExit", "click:Yes");
 
 			Assert.Contains("message: You have chosen a cold (hard) reset.", output);
