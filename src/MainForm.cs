@@ -732,11 +732,9 @@ namespace ResetPro
 				return;
 			}
 
-			TimeSpan ts;
-
 			if( m_dtReset > DateTime.Now  )
 			{
-				ts = m_dtReset.Subtract(DateTime.Now);
+				TimeSpan ts = m_dtReset.Subtract(DateTime.Now);
 				textBoxElapsed.Text = TimeSpan.FromSeconds((int)ts.TotalSeconds).ToString().Replace(".", " days ");
 				return;
 			}
